@@ -8,6 +8,7 @@ using Welririx.Core.Data;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web;
 using Welririx.Property;
+using Welririx.AssetManagement;
 
 namespace Welririx.Core
 {
@@ -386,6 +387,32 @@ namespace Welririx.Core
                     AddressSettings settings = new AddressSettings();
                     settings.oWhere.Add(new IDOpFreeForm("addrkey in " + sWhere));
               
+                    Settings = settings;
+                }
+                catch (Exception e)
+                {
+                    result = new Result(-1, ResultSeverity.Error, e);
+                }
+            }
+            return result;
+        }
+
+        private Result InitAssetSettings(string sWhere)
+        {
+            Result result = Result.Success;
+            IAssetCollection assetCollection = (IAssetCollection)NewComponent(Moniker + "Collection", this.CurrentUser);
+
+            if (assetCollection != null && result.IsSuccess)
+            {
+                //Add the component to the component list
+                this.CompList.Add(m_COMPONENT, assetCollection);
+
+                try
+                {
+                    AssetSettings settings = new AssetSettings();
+                    settings.AddLinearAssetColumns();
+                    settings.oWhere.Add(new IDOpFreeForm("assetkey in " + sWhere));
+
                     Settings = settings;
                 }
                 catch (Exception e)
