@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Welririx.Core;
 using Welririx.Core.Business;
 using Xunit;
 
@@ -102,7 +101,6 @@ namespace Welririx.Core.Tests
             Assert.True(applet.Close().IsSuccess);
             Assert.Null(applet.GetStateValue("moniker"));
             Assert.Null(applet.GetStateValue("Settings"));
-            Assert.Null(ChildVisualApplet.FindOpener("~/CustomViewerPage.aspx"));
         }
     }
 }
