@@ -16,11 +16,11 @@ namespace Welririx.Core.Tests
         }
 
         [Theory]
-        [InlineData("Welririx.Property.Parcel", "ParcelKey")]
-        [InlineData("Welririx.Property.PropertyInformation", "PropertyKey")]
-        [InlineData("Welririx.Property.Address", "AddressKey")]
-        [InlineData("Welririx.AssetManagement.Asset", "AssetKey")]
-        public void InitView_LoadsExactlyTheGivenKeysAndOpensThePopup(string moniker, string keyColumn)
+        [InlineData("Welririx.Property.Parcel", "ParcelKey", "Parcel ID")]
+        [InlineData("Welririx.Property.PropertyInformation", "PropertyKey", "Property ID")]
+        [InlineData("Welririx.Property.Address", "AddressKey", "Address")]
+        [InlineData("Welririx.AssetManagement.Asset", "AssetKey", "Unit ID", "Unit ID Type", "Unit ID 2", "Unit ID Type 2")]
+        public void InitView_LoadsExactlyTheGivenKeysAndOpensThePopup(string moniker, string keyColumn, params string[] headers)
         {
             CustomViewerApplet applet = new CustomViewerApplet();
             Result result = applet.InitView(moniker, new[] { "1", "3" });
@@ -30,6 +30,8 @@ namespace Welririx.Core.Tests
             Assert.Equal("~/CustomViewerPage.aspx", applet.WindowUrl);
             Assert.Equal(570, applet.WindowWidth);
             Assert.Equal(336, applet.WindowHeight);
+            CustomViewerApplet.PageSettings settings = (CustomViewerApplet.PageSettings)applet.GetStateValue("Settings");
+            Assert.Equal(headers, settings.columns.Where(column => !column.HideAlways).Select(column => column.DisplayName));
         }
 
         [Fact]
