@@ -135,7 +135,7 @@ namespace Welririx.Core
         }
 
         // The applet whose window the page at this URL is.
-        public static ChildVisualApplet FindOpener(string url)
+        internal static ChildVisualApplet FindOpener(string url)
         {
             ChildVisualApplet applet;
             m_OpenWindows.TryGetValue(url, out applet);
