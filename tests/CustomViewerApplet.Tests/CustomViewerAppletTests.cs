@@ -34,11 +34,10 @@ namespace Welririx.Core.Tests
             Assert.Equal(headers, settings.columns.Where(column => !column.HideAlways).Select(column => column.DisplayName));
         }
 
-        [Fact]
-        public void Example_RendersTheChosenParcelsInThePopupPage()
+        private static string RunExample(string argument)
         {
             string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../..");
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "src/CustomViewerApplet/CustomViewerApplet/bin/ViewerHost.exe") + "\" \"Welririx.Property.Parcel,1,3\"")
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "src/CustomViewerApplet/CustomViewerApplet/bin/ViewerHost.exe") + "\" \"" + argument + "\"")
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false
@@ -48,11 +47,25 @@ namespace Welririx.Core.Tests
             process.WaitForExit();
 
             Assert.Equal(0, process.ExitCode);
+            return html;
+        }
+
+        [Fact]
+        public void Example_RendersTheChosenParcelsInThePopupPage()
+        {
+            string html = RunExample("Welririx.Property.Parcel,1,3");
             Assert.Contains("document.title='Parcels'", html);
             Assert.Contains("<caption>Selected parcels</caption><tr><th>Parcel ID</th></tr>", html);
             Assert.Contains("<a href=\"?zoom=Welririx.Property.ParcelViewerApplet&amp;key=1\">010-120-001</a>", html);
             Assert.Contains("<a href=\"?zoom=Welririx.Property.ParcelViewerApplet&amp;key=3\">010-125-017</a>", html);
             Assert.DoesNotContain("010-120-002", html);
+        }
+
+        [Fact]
+        public void Example_ShowsEachAssetUnitIDWithItsOwnType()
+        {
+            string html = RunExample("Welririx.AssetManagement.Asset,1");
+            Assert.Contains(">WM-1001</a></td><td>WM</td><td>WM-1002</td><td>SN</td></tr>", html);
         }
 
         [Fact]

@@ -133,7 +133,7 @@ namespace Welririx.Core
                 columns[3].Width = 150;
 
                 columns[4].DisplayName = ServerApplication.Strings.LoadLocalString("CustomViewerApplet_Asset_UnitIDType2");
-                columns[4].Bind = "UnitIDType.ComponentTypeCode";
+                columns[4].Bind = "UnitIDType2.ComponentTypeCode";
                 columns[4].DataType = DataType.List;
                 columns[4].Width = 75;
             }
