@@ -185,7 +185,7 @@ namespace Welririx.Core
         
         #endregion
 
-        #region Implentation
+        #region Implementation
 
         protected override Result SetDefaultValues()
         {
